@@ -125,8 +125,9 @@ namespace TakeOwnershipEx
             catch (Exception E)
             {
                 MessageBox.Show(E.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                // Exit only posts a quit message, so Load keeps running after a failure here.
+                // Exit only posts a quit message, so Load must return here itself.
                 System.Windows.Forms.Application.Exit();
+                return;
             }
 
            string [] commandLineArg =  System.Environment.GetCommandLineArgs();
@@ -209,7 +210,7 @@ namespace TakeOwnershipEx
 
                 // A path that has an entry in storage is restored, any other path is taken, so the
                 // same context menu item toggles between the two actions.
-                if (File.Exists(cFileName) | Directory.Exists(cFileName))
+                else if (File.Exists(cFileName) | Directory.Exists(cFileName))
                 {
                     string cRightStorage = CSD.oIniFile.IniReadValue("storage", cFileName);
                     string ErrorMessage ="";
@@ -375,9 +376,9 @@ namespace TakeOwnershipEx
                 }
 
                 string cRightStorage = CSD.oIniFile.IniReadValue("storage", cFileName);
-                // A target counts as already processed only while its storage entry still exists;
-                // an entry whose backup was deleted is overwritten by a fresh take.
-                if (cRightStorage.Length > 0 && File.Exists(cRightStorage))
+                // A target counts as already processed only while its backup, a file or a folder,
+                // still exists; an entry whose backup was deleted is overwritten by a fresh take.
+                if (cRightStorage.Length > 0 && (File.Exists(cRightStorage) || Directory.Exists(cRightStorage)))
                     throw new Exception(string.Format(rmMessages.GetString("AlreadyProcessed"), cFileName));
 
                 if (!isDir)
@@ -420,8 +421,8 @@ namespace TakeOwnershipEx
                 }
 
                 // The storage key is the path exactly as passed in; command-line paths are
-                // lowercased first, so a mixed-case path taken from the window is not found when
-                // the context menu asks to restore it.
+                // lowercased first, and keys match without regard to case, so a mixed-case path
+                // taken from the window is still found when the context menu asks to restore it.
                 CSD.oIniFile.IniWriteValue("storage", cFileName, cRightStorage);
 
             }
