@@ -8,7 +8,7 @@ namespace TakeOwnershipEx
     // INI functions do.
     public class IniFile
     {
-        public string path;
+        private string path;
 
         public IniFile(string INIPath)
         {
