@@ -137,8 +137,9 @@ namespace TakeOwnershipEx
                 
                 // Uninstall puts every stored target back from its backup, then removes the
                 // settings file and its folder; any failure stops the loop and is ignored so
-                // uninstallation is not blocked.
-                if(cFileName.Contains("uninstall"))
+                // uninstallation is not blocked. An existing path that holds the word is processed
+                // as a path.
+                if(cFileName.Contains("uninstall") && !File.Exists(cFileName) && !Directory.Exists(cFileName))
                 {
                     try
                     {
@@ -496,6 +497,7 @@ namespace TakeOwnershipEx
             {
 
                 MessageBox.Show(ErrorMessage, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                FillGrid();
                 return;
             }
 
@@ -583,6 +585,8 @@ namespace TakeOwnershipEx
                 System.IO.Stream strm = webClient.OpenRead("http://www.vendor.example/updates/takeownershipex.txt");
                 StreamReader sr = new StreamReader(strm);
                 string version = sr.ReadToEnd().Trim().ToLower();
+                sr.Close();
+                webClient.Dispose();
 
 
                 // Any response that differs from the running version, older or newer, counts as an
