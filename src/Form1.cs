@@ -514,10 +514,9 @@ namespace TakeOwnershipEx
             try
             {
                 // The storage path, not the target, decides the branch: a directory at the storage
-                // path means the target is a folder, anything else is handled as a file, so the
-                // variable holds true for files despite its name.
-                bool isDir = !Directory.Exists(cRightStorage);
-                if (isDir)
+                // path means the target is a folder, anything else is handled as a file.
+                bool isFile = !Directory.Exists(cRightStorage);
+                if (isFile)
                 {
                     if (!File.Exists(cRightStorage))
                         throw new Exception(string.Format(rmMessages.GetString("BackupNotFound"), cFileName));
