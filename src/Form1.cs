@@ -542,7 +542,7 @@ namespace TakeOwnershipEx
                 else
                 {
                     if (!Directory.Exists(cRightStorage))
-                        throw new Exception(string.Format(rmMessages.GetString("BackupNotFound"), cFileName)); ;
+                        throw new Exception(string.Format(rmMessages.GetString("BackupNotFound"), cFileName));
 
                     DirectoryInfo fileInfo = new DirectoryInfo(cRightStorage);
                     DirectorySecurity fileSec = fileInfo.GetAccessControl();
