@@ -15,14 +15,14 @@ using WindowsShell;
 
 namespace TakeOwnershipEx.Tests
 {
-    // Each job runs in a child process, `mono TakeOwnershipEx.Tests.exe [arguments]`, whose command line
+    // Each test runs in a child process, `mono TakeOwnershipEx.Tests.exe [arguments]`, whose command line
     // is the program's own: with no arguments Form1_Load opens the window, with one it takes its
     // command-line branch. The child runs the program's entry point, or the method of this class that
     // TEST_BODY names, which drives the window; every message box it shows is printed and closed.
     [TestFixture]
-    public class Jobs
+    public class TakeOwnershipExTests
     {
-        static readonly Assembly Self = typeof(Jobs).Assembly;
+        static readonly Assembly Self = typeof(TakeOwnershipExTests).Assembly;
         static readonly string PlatformError = new PlatformNotSupportedException().Message;
         static string ConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         static string Root;
@@ -61,7 +61,7 @@ namespace TakeOwnershipEx.Tests
                 if (string.IsNullOrEmpty(body))
                     typeof(Form1).Assembly.EntryPoint.Invoke(null, null);
                 else
-                    typeof(Jobs).GetMethod(body, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+                    typeof(TakeOwnershipExTests).GetMethod(body, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             }
             catch (TargetInvocationException e)
             {
@@ -174,7 +174,7 @@ namespace TakeOwnershipEx.Tests
             return (T)typeof(Form1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
 
-        // Job 1, and the Restore button disabled while nothing is stored.
+        // The Restore button is disabled while nothing is stored.
         [Test]
         public void WindowOpensWithItsButtonsLanguageBoxAndStatusBar()
         {
@@ -200,7 +200,7 @@ namespace TakeOwnershipEx.Tests
             Assert.AreEqual("Home page:", Get<ToolStripStatusLabel>(form, "toolStripStatusLabel1").Text);
         }
 
-        // Job 1's error path: Load shows the error and ends the program.
+        // Load shows the error and ends the program.
         [Test]
         public void StartWithoutSettingsFolderShowsTheErrorAndEnds()
         {
@@ -208,7 +208,6 @@ namespace TakeOwnershipEx.Tests
             Assert.AreEqual(1, Run("").Length);
         }
 
-        // Job 2
         [Test]
         public void TakeFromWindowShowsTheResultAndCancelDoesNothing()
         {
@@ -242,7 +241,7 @@ namespace TakeOwnershipEx.Tests
             dialog.AcceptButton.PerformClick();
         }
 
-        // Job 3, with the nothing-selected warning and the missing backup.
+        // Also shows the nothing-selected warning and the missing backup's error.
         [Test]
         public void RestoreFromWindowListsTheStoredTargets()
         {
@@ -274,7 +273,6 @@ namespace TakeOwnershipEx.Tests
             Assert.IsTrue(panel1.Visible && !panel2.Visible);
         }
 
-        // Job 4
         [Test]
         public void ContextMenuTakesOrRestoresThePathOrRejectsIt()
         {
@@ -292,7 +290,6 @@ namespace TakeOwnershipEx.Tests
             Assert.AreEqual(new[] { "The backup of " + Target + " was not found." }, Run("", Target));
         }
 
-        // Job 5
         [Test]
         public void UninstallRemovesTheSettingsSilently()
         {
@@ -301,7 +298,6 @@ namespace TakeOwnershipEx.Tests
             Assert.IsFalse(Directory.Exists(Path.Combine(ConfigHome, "TakeOwnershipEx")));
         }
 
-        // Job 6
         [Test]
         public void LanguageSwitchesTheTextsAndIsChosenAgainAtTheNextStart()
         {
@@ -328,7 +324,6 @@ namespace TakeOwnershipEx.Tests
             StringAssert.StartsWith("Сделать группу", Get<CommadLinkButton>(form, "btnTakeOwnership").NoteText);
         }
 
-        // Job 7
         [Test]
         public void UpdateCheckAsksOnlyWhenAnotherVersionIsServed()
         {
@@ -344,7 +339,6 @@ namespace TakeOwnershipEx.Tests
             Pump(5000, () => Messages.Count > 0);
         }
 
-        // Job 8
         [Test]
         public void StatusBarLinkOpensTheAddressThatItShows()
         {
